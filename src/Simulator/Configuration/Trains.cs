@@ -125,7 +125,7 @@ namespace Simulator.Configuration {
 	/// </summary>
 	public class TrainNumberData : IComparable  {
 		public int Number;
-		public LeaveSide Direction=LeaveSide.Center;
+		public LeaveSide Direction=LeaveSide.Auto;
 		public int NewNumber;
 		public ArrayList timetable; //Timetable
 		public int CoupleTo=0;
@@ -151,9 +151,9 @@ namespace Simulator.Configuration {
 				if (!(dr["Direction"] is DBNull)) {
 					string dir = ((string) dr["Direction"]).Trim();
 					switch (dir.ToUpper()) {
-						case "N" : Direction = LeaveSide.North;
+						case "N" : Direction = LeaveSide.Right;
 							break;
-						case "S" : Direction = LeaveSide.South;
+						case "S" : Direction = LeaveSide.Left;
 							break;
 					}
 				}

@@ -5,7 +5,6 @@ using Simulator.Signals;
 using Simulator.Trains;
 using Simulator.Geometry;
 using Simulator.Fonts;
-using Simulator.BookKeeping;
 using Simulator.Drawing;
 
 

@@ -456,7 +456,7 @@ namespace Simulator.Signals
                             // triggers them only once.
                             playedSoundTrainReady = true;
 
-                            sim.AddGuiMessage(new Simulator.MessageHandler.Message(t.TypeAndNumberStr + " väntar vid utfart i " + station, null));
+                            sim.AddGuiMessage(new MessageHandler.Message(t.TypeAndNumberStr + " väntar vid utfart i " + station, null));
 
                             Config.SoundBeep.Play();
                         }

@@ -13,6 +13,6 @@ namespace Simulator.Configuration
 {
 	public enum EnterSignalSite
 	{
-		North, South
+		North, South, Center
 	}
 }

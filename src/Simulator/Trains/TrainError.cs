@@ -4,8 +4,8 @@ namespace Simulator.Trains
 {
 	#region TrainError Enum
 	/// <summary>
-	/// NoError is the default, so a new train has no fault.
+	/// None is the default, so a new train has no fault.
 	/// </summary>
-	public enum TrainError{NoError, AtcError, EngineError}
+	public enum TrainError{None, AtcError, EngineError}
 	#endregion
 }

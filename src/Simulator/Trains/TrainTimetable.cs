@@ -124,7 +124,7 @@ namespace Simulator.Trains
 					}
 				// A train with an error, or of type LL, gets a further 120 minutes on top of the
 				// type margin; train must be set through TrainObject first or this throws.
-				if ( train.MyError != Train.TrainError.None || type == "LL")
+				if ( train.MyError != TrainError.None || type == "LL")
 				{
 					latestArrival = latestArrival.AddMinutes( 120 );
 				}
