@@ -21,7 +21,7 @@ namespace Simulator.GameControl
 		/// </summary>
 		static HighScoreManager()
 		{
-			file = Config.AppDirectory+"/Data/highscores.xml";
+			file = Config.AppDirectory+"/data/highscores.xml";
 			list = new ArrayList();
 
 			try
