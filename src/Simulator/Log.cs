@@ -123,8 +123,8 @@ namespace Simulator
         {
             try
             {
-                //Add message if tracing or important
-                if(!TraceAll && !important)
+                //Add message if logging is on or important
+                if(!Configuration.Config.EnableLogging && !important)
                     return;
 
                 //find out caller and calling method
