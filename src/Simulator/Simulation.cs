@@ -222,7 +222,7 @@ namespace Simulator
 		{
 			try
 			{
-				foreach (StationSign s in layout.TextBoxes) {
+				foreach (StationSign s in System.Linq.Enumerable.OfType<StationSign>(layout.TextBoxes)) {
 					// Only the sign id is upper-cased, so the caller must pass an upper-case
 					// station. (-1,-1) means not found.
 					if (s.StationId.ToUpper()==station) return s.GetCenter();

@@ -65,6 +65,7 @@ namespace Simulator.Configuration
 
 				tw.WriteElementString("Id", data.number.ToString());
 				tw.WriteElementString("NewId", "0");
+				tw.WriteElementString("CoupleTo", "");
 				tw.WriteElementString("Type", data.type);
 				tw.WriteElementString("Text", data.info);
 				tw.WriteElementString("Class", data.consist);
