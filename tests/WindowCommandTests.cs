@@ -46,7 +46,9 @@ namespace Dispatcher.Tests
 		{
 			using (MainForm window = new MainForm())
 			{
+				window.Show();
 				Play.Menu(window, "Inställningar...").PerformClick();
+				Assert.True(window.Enabled);
 				Play.Menu(window, "Topplista").PerformClick();
 				Assert.Equal(new[] { "Inställningar", "Topplista" }, dialogs.Captions);
 
