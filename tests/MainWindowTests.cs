@@ -68,9 +68,7 @@ namespace Dispatcher.Tests
 		{
 			using (MainForm window = new MainForm())
 			{
-				Play.Until(window, new TimeSpan(4, 10, 5));
-				window.ClickAt(Play.At(window, "K"));
-				Train train = window.SelectedTrain;
+				Train train = Play.SelectFirstTrainAtK(window);
 				Assert.Equal(5011, train.Number);
 
 				window.ClickAt(Play.At(window, "GO_FV"));
@@ -90,10 +88,8 @@ namespace Dispatcher.Tests
 		{
 			using (MainForm window = new MainForm())
 			{
-				Play.Until(window, new TimeSpan(4, 10, 5));
-				window.ClickAt(Play.At(window, "K"));
+				Train train = Play.SelectFirstTrainAtK(window);
 				window.ClickAt(Play.At(window, "GO_FV"));
-				Train train = window.SelectedTrain;
 				TrackLayout layout = window.Game.Simulation.Layout;
 				Assert.True(layout.GetNode(26).InRoute);
 

@@ -31,6 +31,16 @@ namespace Dispatcher.Tests
 		}
 
 		/// <summary>
+		/// Waits for the shift's first train, 5011, at the enter signal K, and selects it there.
+		/// </summary>
+		public static Simulator.Trains.Train SelectFirstTrainAtK(MainForm window)
+		{
+			Until(window, new TimeSpan(4, 10, 5));
+			window.ClickAt(At(window, "K"));
+			return window.SelectedTrain;
+		}
+
+		/// <summary>
 		/// Where a node is drawn, in layout coordinates.
 		/// </summary>
 		public static Point At(MainForm window, int nodeId)

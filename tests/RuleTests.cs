@@ -16,8 +16,7 @@ namespace Dispatcher.Tests
 		{
 			using (MainForm window = new MainForm())
 			{
-				Play.Until(window, new TimeSpan(4, 10, 5));
-				window.ClickAt(Play.At(window, "K"));
+				Play.SelectFirstTrainAtK(window);
 				window.ClickAt(Play.At(window, "GO_FV"));
 				window.ClickAt(new System.Drawing.Point(0, 0));
 				Assert.Null(window.SelectedTrain);
@@ -38,9 +37,7 @@ namespace Dispatcher.Tests
 		{
 			using (MainForm window = new MainForm())
 			{
-				Play.Until(window, new TimeSpan(4, 10, 5));
-				window.ClickAt(Play.At(window, "K"));
-				Train train = window.SelectedTrain;
+				Train train = Play.SelectFirstTrainAtK(window);
 
 				// Node 28 signals trains running east; 5011 comes from the east.
 				window.ClickAt(Play.At(window, 28));
