@@ -60,6 +60,7 @@ namespace Dispatcher.Tests
 				Play.Menu(window, "Nytt skift, nivå 3").PerformClick();
 				Assert.Equal(3, window.Game.Level);
 				Assert.Equal(Simulator.Time.Clock.StartOfShift, window.Game.GetSimulationTime());
+				Assert.Empty(dialogs.Captions);
 			}
 		}
 
