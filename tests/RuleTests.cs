@@ -1,6 +1,10 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using Xunit;
+using Simulator;
 using Simulator.Configuration;
+using Simulator.Railway;
 using Simulator.Trains;
 using UserInterface;
 
@@ -45,6 +49,35 @@ namespace Dispatcher.Tests
 				window.ClickAt(Play.At(window, 27));
 				Assert.False(train.EmptyRoute);
 				Assert.Equal(new[] { "Felaktig tågväg" }, dialogs.Captions);
+			}
+		}
+
+		[Fact]
+		public void AutomatTakesAPassengerTrainThroughHrbgToItsPlatform()
+		{
+			using (MainForm window = new MainForm())
+			{
+				// Random events from 05:00 on, an open bridge or the closed switch AÄ_VXL, would stop
+				// 511's routes; none is left to happen.
+				object events = typeof(Simulation).GetField("eventController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window.Game.Simulation);
+				((ArrayList)events.GetType().GetField("events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(events)).Clear();
+				Play.SelectFirstTrainAtK(window);
+				window.ClickAt(Play.At(window, "GO_FV"));
+				window.ClickAt(new System.Drawing.Point(0, 0));
+				Play.Until(window, new TimeSpan(5, 0, 1));
+				window.ClickAt(Play.At(window, "K"));
+				Train train = window.SelectedTrain;
+				Assert.Equal(511, train.Number);
+				// Into GO's platform P2, then to the border signal at HRBG, where the automat takes over.
+				window.ClickAt(Play.At(window, 29));
+				window.ClickAt(Play.At(window, 22));
+
+				Play.Until(window, () => train.Timetable.HasStopped("HRBG"), new TimeSpan(5, 45, 0));
+
+				Assert.True(train.Timetable.HasStopped("HRBG"));
+				Assert.True(((StationTrack)train.GetCurrentTrack()).Platform);
+				// 5011's arrival at FV, and a platform stop at GO and at HRBG.
+				Assert.Equal(4 + 1 + 1, window.Game.Score);
 			}
 		}
 
