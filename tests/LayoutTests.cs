@@ -1,7 +1,12 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
 using Xunit;
 using Simulator;
+using Simulator.Configuration;
 using Simulator.GameControl;
 using Simulator.Railway;
 using Simulator.Signals;
@@ -41,6 +46,51 @@ namespace Dispatcher.Tests
 			Assert.Same(sim.GetTrain(4800), layout.GetTrack("HPBG_123").GetTrain());
 			// 521 is 520 after its number change, not a train of its own.
 			Assert.Null(sim.GetTrain(521));
+		}
+
+		[Fact]
+		public void TrainWhoseStartTrackIsTakenWaitsAtItsEnterSignal()
+		{
+			byte[] shipped = File.ReadAllBytes(Config.TrainDataFile);
+			XDocument trains = XDocument.Load(Config.TrainDataFile);
+			foreach (int number in new[] { 4996, 4998 })
+				trains.Root.Add(XElement.Parse("<Train Id='" + number + "' Type='GT' Text='' Class='GODS' StartTrack='VR_P1'>" +
+					"<Stop Stn='ÖR' Dep='06:10' /><Stop Stn='K' Arr='07:00' /></Train>"));
+			Simulation sim;
+			try
+			{
+				trains.Save(Config.TrainDataFile);
+				sim = new Game(1).Simulation;
+			}
+			finally
+			{
+				File.WriteAllBytes(Config.TrainDataFile, shipped);
+			}
+
+			Train[] both = { sim.GetTrain(4996), sim.GetTrain(4998) };
+			Assert.Single(both, t => t.GetCurrentTrack() == sim.Layout.GetTrack("VR_P1"));
+			Assert.Single(both, t => t.GetEnterSignal() == sim.Layout.GetEnterSignal("ÖR", false));
+			Assert.Empty(dialogs.Captions);
+		}
+
+		[Fact]
+		public void TrainClassWithADecimalPointReadsWholeUnderTheSwedishCulture()
+		{
+			string classes = Path.GetTempFileName();
+			File.WriteAllText(classes, File.ReadAllText(Config.TrainClassFile).Replace("Acc=\"3\"", "Acc=\"2.5\""));
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("sv-SE");
+			try
+			{
+				TrainClassData freight = new TrainDataManager(Config.TrainDataFile, classes).GetTrainClass("GODS");
+				Assert.Equal(2.5f, freight.MaxAcc);
+				Assert.Equal(450, freight.Length);
+				Assert.Empty(dialogs.Captions);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

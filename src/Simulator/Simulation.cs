@@ -343,7 +343,10 @@ namespace Simulator
 				sw.Write(tab);
 				sw.Close();
 			}
-			catch{}
+			catch(Exception err)
+			{
+				Log.AddMessage(err);
+			}
 		}
 
 		public bool AutoRoutesEnabled
@@ -506,7 +509,10 @@ namespace Simulator
 							t.Timetable.DelayIn = new TimeSpan();
 						}
 						else
+						{
+							tr = null;
 							Log.AddMessage("Can't find track " + track, true);
+						}
 					}
 
 				if (tr == null)
@@ -584,9 +590,8 @@ namespace Simulator
 			Track track = null;
 			foreach (Track t in this.Layout.Tracks)
 			{
-				// An alias match is taken even if the track is occupied. StationTrack matches
-				// require IsFree.
-				if (t.Alias.Length > 0 && String.Compare(t.Alias,place, true)==0)
+				// An alias match, like a StationTrack match, requires IsFree.
+				if (t.Alias.Length > 0 && String.Compare(t.Alias,place, true)==0 && t.IsFree())
 				{
 					track = t;
 					break;
@@ -714,9 +719,9 @@ namespace Simulator
 		public Track GetTrack(string stationTrack)
 		{
 			Track ret = null;
-			// Splits an id such as "HRBG12" into letters "HRBG" and digits "12". The digit 0 is
-			// not matched, so "K10" yields track "1".
-			string regExp = "([A-ZÅÄÖ]+)([1-9]+)";
+			// Splits an id such as "HRBG12" into letters "HRBG" and digits "12", so "K10" yields
+			// track "10".
+			string regExp = "([A-ZÅÄÖ]+)([0-9]+)";
 			Regex lRegex = new Regex(regExp, RegexOptions.IgnoreCase);
 			Match lMatch = lRegex.Match(stationTrack);
 

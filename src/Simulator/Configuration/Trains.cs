@@ -29,10 +29,10 @@ namespace Simulator.Configuration {
 				name = (string) dr["Namn"];
 				maxSpeed = int.Parse((string) dr["Sth"]);
 				electric = bool.Parse((string) dr["El"]);
-				// Only a decimal point is allowed, with no sign or thousands separator. The
-				// separator follows the current culture.
+				// Only a decimal point is allowed, with no sign or thousands separator. The data
+				// file's separator is a dot, whatever the current culture.
 				maxAcceleration = float.Parse((string) dr["Acc"],
-					System.Globalization.NumberStyles.AllowDecimalPoint);
+					System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture);
 				normalWidth = bool.Parse((string)dr["Normsp"]);
 				percentOverspeed = int.Parse((string) dr["Overspeed"]);
 				Length = int.Parse((string) dr["Length"]);
