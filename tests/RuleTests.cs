@@ -72,6 +72,13 @@ namespace Dispatcher.Tests
 				window.ClickAt(Play.At(window, 29));
 				window.ClickAt(Play.At(window, 22));
 
+				// 511, 150 long, still stands on the 100 long track 20-21 as it runs onto 15-20.
+				TrackLayout layout = window.Game.Simulation.Layout;
+				Track rear = layout.GetTrack(layout.GetNode(20), layout.GetNode(21));
+				Track next = layout.GetTrack(layout.GetNode(15), layout.GetNode(20));
+				Play.Until(window, () => train.GetCurrentTrack() == next, new TimeSpan(5, 45, 0));
+				Assert.False(rear.IsFree());
+
 				Play.Until(window, () => train.Timetable.HasStopped("HRBG"), new TimeSpan(5, 45, 0));
 
 				Assert.True(train.Timetable.HasStopped("HRBG"));

@@ -519,7 +519,7 @@ namespace Simulator.Trains
                 pos.CurrentTrack=next;
 				// The rear track is released once the tracks occupied exceed the consist length by
 				// more than 50.
-				if(getTotalTrackLen()+50 > train.Consist.Length)
+				if(getTotalTrackLen() > train.Consist.Length+50)
 					clearLastTrack();
                 next.LetEnter(train);
                 train.ChangedTrack(pos.CurrentTrack);

@@ -70,6 +70,9 @@ namespace Simulator.Trains
                 }
                 if (nodes2.Count <= 0)
                     return;
+                // The first section's start signal is the start of the whole route.
+                if (nodeList.Count == 0)
+                    this.start = start;
                 this.dest = dest;
                 // Switches are set and locked over the full section, including the shared first
                 // node, before the nodes are stored.
