@@ -50,7 +50,7 @@ namespace Simulator.Configuration
 
 		public void Store(string file, Hashtable trains)
 		{
-			// The writer is flushed but never closed. The document end is not written explicitly.
+			// Closing the writer ends the document and releases the file.
 			XmlTextWriter tw = new XmlTextWriter(file, System.Text.Encoding.UTF8);
 			tw.WriteStartDocument();
 			tw.Formatting = Formatting.Indented;
@@ -87,6 +87,7 @@ namespace Simulator.Configuration
 			}
 			tw.WriteEndElement();
 			tw.Flush();
+			tw.Close();
 		}
 
 		public void Convert(string textFile, string xmlFile)
@@ -128,9 +129,16 @@ namespace Simulator.Configuration
 					{
 						pos = 1;
 
-						// New train
+						// New train. One whose number is missing or already taken is left out.
 						if (currentTrainData != null)
-							trains.Add(int.Parse(currentTrainData.number), currentTrainData);
+							try
+							{
+								trains.Add(int.Parse(currentTrainData.number), currentTrainData);
+							}
+							catch(Exception err)
+							{
+								Log.AddMessage(err);
+							}
 
 						currentTrainData = new TrainData();
 
@@ -179,9 +187,17 @@ namespace Simulator.Configuration
 					}
 				}
 			}
+			sr.Close();
 
 			if (currentTrainData != null)
-				trains.Add(int.Parse(currentTrainData.number), currentTrainData);
+				try
+				{
+					trains.Add(int.Parse(currentTrainData.number), currentTrainData);
+				}
+				catch(Exception err)
+				{
+					Log.AddMessage(err);
+				}
 
 			foreach (string place in places.Keys)
 			{
