@@ -220,9 +220,9 @@ namespace Simulator.Configuration {
 						break;
 				}
 
-				// This re-reads Direction as the track direction. "both" and unknown values give
-				// Single.
-				switch ((string) dr["Direction"]) {
+				// This re-reads Direction as the track direction. "both", unknown and missing values
+				// give Single.
+				switch (dr["Direction"] as string) {
 					case "up":
 						TrackDirection = TrackType.Up;
 						break;
@@ -235,10 +235,10 @@ namespace Simulator.Configuration {
 					
 				}
 
-				// If the Freight column exists, its value must parse. A null or bad value throws
-				// and skips the remaining fields.
-				FreighYard = dr.Table.Columns.Contains("Freight") && bool.Parse((string)dr["Freight"]);
-				if (!(dr["NarrowWidth"] is DBNull))
+				// If the Freight column holds a value, it must parse. A bad value throws and skips
+				// the remaining fields.
+				FreighYard = dr.Table.Columns.Contains("Freight") && !(dr["Freight"] is DBNull) && bool.Parse((string)dr["Freight"]);
+				if (dr.Table.Columns.Contains("NarrowWidth") && !(dr["NarrowWidth"] is DBNull))
 					NarrowWidth = bool.Parse((string) dr["NarrowWidth"]);
 				if (dr.Table.Columns.Contains("WithinStation") && !(dr["WithinStation"] is DBNull))
 					WithinStation = bool.Parse((string) dr["WithinStation"]);
@@ -357,9 +357,9 @@ namespace Simulator.Configuration {
 
 	public class DataHelper {
 		/// <summary>
-		/// val is a copy of the argument, so the caller sees only the returned flag.
+		/// val gets the column's value, or "" when the flag is false.
 		/// </summary>
-		public bool GetString(DataRow dr, string column, string val) {
+		public bool GetString(DataRow dr, string column, ref string val) {
 			bool ret = false;
 			try {
 				val = "";

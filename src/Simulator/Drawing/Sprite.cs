@@ -58,7 +58,8 @@ namespace Simulator.Drawing
 		public void Clear(Graphics g, Point offset, Brush bgColor)
 		{
 			Rectangle rect = GetRectangle(offset);
-			g.DrawRectangle(new Pen(bgColor),rect);
+			using (Pen pen = new Pen(bgColor))
+				g.DrawRectangle(pen,rect);
 			g.FillRectangle(bgColor,rect);
 		}
 
@@ -112,8 +113,7 @@ namespace Simulator.Drawing
 					break;
 				case SpriteAlign.Top:
 					r.X -= s.Width;
-					// Top subtracts the width from Y as well as from X.
-					r.Y -= s.Width;
+					r.Y -= s.Height;
 					break;
 				case SpriteAlign.CenterLeft:
 					r.X -= s.Width;

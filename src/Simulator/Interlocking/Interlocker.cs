@@ -447,6 +447,9 @@ namespace Simulator.Interlocking
 				// Check for a stop track @ Station				
 				if (!ret && node != null && !node.RouteControlVisited)
 				{
+					// Tested this one, marked before searching on so that a loop ends here
+					node.RouteControlVisited = true;
+
 					// Depth-first, stopping at the first station track whose name matches. An
 					// enter signal whose alias equals the name also counts as found.
 					if (sp != null)
@@ -460,9 +463,6 @@ namespace Simulator.Interlocking
 						bool _searchNorth = searchNorth;
 						ret = findStation (node, station, _searchNorth);
 					}
-
-					// Tested this one
-					node.RouteControlVisited = true;
 				}
 
 				if (ret)

@@ -106,7 +106,7 @@ namespace Simulator.Railway
 		public bool IsConnected(Link a, Link b)
 		{
 			return (a.south==b.south || a.north==b.north ||
-				a.south==b.north);
+				a.south==b.north || a.north==b.south);
 		}
 
 		#region Properties
@@ -176,7 +176,7 @@ namespace Simulator.Railway
 				double alpha = Math.Atan((double)dy/(double)dx) * 360 / (2 * Math.PI);
 
 				if (dx>0)
-					return ((dy>=0)?alpha:alpha + 180);
+					return ((dy>=0)?alpha:alpha + 360);
 			}
 			catch(Exception ex)
 			{
@@ -206,17 +206,18 @@ namespace Simulator.Railway
 
         public virtual void Draw(Graphics g, Point offs)
         {
-            Pen pen = new Pen(Brushes.WhiteSmoke);
-            if (this is LineTrack)
-                pen.Brush = Brushes.Yellow;
-            // A link with a missing end is not drawn.
-            if (south == null || north == null)
-                return;
-            Point a = south.GetScreenPoint(offs);
-            Point b = north.GetScreenPoint(offs);
+            using (Pen pen = new Pen(Brushes.WhiteSmoke))
+            {
+                if (this is LineTrack)
+                    pen.Brush = Brushes.Yellow;
+                // A link with a missing end is not drawn.
+                if (south == null || north == null)
+                    return;
+                Point a = south.GetScreenPoint(offs);
+                Point b = north.GetScreenPoint(offs);
 
-            g.DrawLine(pen, a, b);
-
+                g.DrawLine(pen, a, b);
+            }
         }
 
         /// <summary>
@@ -260,13 +261,15 @@ namespace Simulator.Railway
 
 		public virtual void DrawOverview(Graphics g, Point offs)
 		{
-            Pen pen = new Pen(Brushes.Gray, 1);
-            if (south == null || north == null)
-                return;
-            Point a = south.GetScreenPointOverview(offs);
-			Point b = north.GetScreenPointOverview(offs);
+            using (Pen pen = new Pen(Brushes.Gray, 1))
+            {
+                if (south == null || north == null)
+                    return;
+                Point a = south.GetScreenPointOverview(offs);
+                Point b = north.GetScreenPointOverview(offs);
 
-			g.DrawLine(pen, a, b);
+                g.DrawLine(pen, a, b);
+            }
 		}
 
 		/// <summary>
@@ -276,13 +279,15 @@ namespace Simulator.Railway
 		/// <param name="offs"></param>
 		public void Draw(Graphics g, Point offs, Color clr)
 		{
-			Pen pen = new Pen(clr);
-            if (south == null || north == null)
-                return;
-			Point a = south.GetScreenPoint(offs);
-			Point b = north.GetScreenPoint(offs);
-			
-			g.DrawLine(pen, a, b);
+			using (Pen pen = new Pen(clr))
+			{
+				if (south == null || north == null)
+					return;
+				Point a = south.GetScreenPoint(offs);
+				Point b = north.GetScreenPoint(offs);
+
+				g.DrawLine(pen, a, b);
+			}
 		}
 
 		public Point GetCenter(Point offs)
@@ -378,7 +383,9 @@ namespace Simulator.Railway
 				// An opaque text box first hides the track line behind the text.
 				if (!transparent) // Take transparencty into account
 					g.FillRectangle(Config.BackColorPen.Brush, rect);
-				g.DrawString(s, f, b, rect, new StringFormat() {Alignment=StringAlignment.Center});
+				using (StringFormat format = new StringFormat() {Alignment=StringAlignment.Center})
+					g.DrawString(s, f, b, rect, format);
+				f.Dispose();
 			}
 			catch(Exception ex)
 			{

@@ -562,7 +562,7 @@ namespace Simulator.Railway
 				else
 				{
 					int id = 0;
-					foreach (Node n in tracks)
+					foreach (Node n in nodes)
 						if (n.Id > id)
 							id = n.Id;
 
