@@ -323,6 +323,7 @@ namespace UserInterface
                 else
                     ev.HasMorePages = false;
                 printBrush.Dispose();
+                printFont.Dispose();
 
             }
             catch (Exception ex)

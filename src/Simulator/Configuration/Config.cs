@@ -357,7 +357,9 @@ namespace Simulator.Configuration {
 		public static string ReadSetting(string strSetting, string strDefault) {
 			string strRet = strDefault;
 			try {
-				string val = (string) Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("DALVIVIK").CreateSubKey("Hallsberg").GetValue(strSetting);
+				string val;
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\DALVIVIK\Hallsberg"))
+					val = (string) key.GetValue(strSetting);
 				if (val != null)
 					strRet = val;
 			} catch (Exception ex) {
@@ -372,7 +374,8 @@ namespace Simulator.Configuration {
 		/// </summary>
 		public static void StoreSetting(string strSetting, string strValue) {
 			try {
-				Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("DALVIVIK").CreateSubKey("Hallsberg").SetValue(strSetting,strValue);
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\DALVIVIK\Hallsberg"))
+					key.SetValue(strSetting,strValue);
 			} catch (Exception ex) {
 				Log.AddMessage(ex);
 			}

@@ -30,8 +30,10 @@ namespace Simulator.Railway
 			if (open)
 			{
 				// Draw masts for boat.
-				g.DrawLine(new Pen(Config.BackColorPen.Color, 4), p.X-5, p.Y, p.X+4, p.Y);
-				g.DrawLine(new Pen(Config.TrackColorOccupied, 4), p.X, p.Y-4, p.X, p.Y+5);
+				using (Pen mast = new Pen(Config.BackColorPen.Color, 4))
+					g.DrawLine(mast, p.X-5, p.Y, p.X+4, p.Y);
+				using (Pen mast = new Pen(Config.TrackColorOccupied, 4))
+					g.DrawLine(mast, p.X, p.Y-4, p.X, p.Y+5);
 			}
 
 			// Draw bridge
@@ -42,6 +44,7 @@ namespace Simulator.Railway
 			g.DrawLine(pen, p.X-9, p.Y+8, p.X-7, p.Y+7);
 			g.DrawLine(pen, p.X-7, p.Y+7, p.X+7, p.Y+7);
 			g.DrawLine(pen, p.X+7, p.Y+7, p.X+9, p.Y+8);
+			pen.Dispose();
 		}
 
 		public bool IsOpen

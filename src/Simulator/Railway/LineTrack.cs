@@ -67,6 +67,7 @@ namespace Simulator.Railway
 					{
 						Pen bgPen = new Pen(Config.BackColorPen.Brush, 19);
 						g.DrawLine(bgPen, p1.X, p1.Y, p2.X, p2.Y);
+						bgPen.Dispose();
 					}
 
 
@@ -79,6 +80,7 @@ namespace Simulator.Railway
 
 					 g.DrawLine(pen, p1, p2);
 				}
+				pen.Dispose();
 
 				// Text ruler
 				Train t = GetTrainObjectInRoute();

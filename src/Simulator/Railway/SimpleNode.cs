@@ -188,6 +188,7 @@ namespace Simulator.Railway
 						g.DrawLine(nodePen, rect.X + rect.Width, rect.Y, rect.X + rect.Width, rect.Y + rect.Height);
 						g.DrawLine(nodePen, rect.X + rect.Width + 2, rect.Y + rect.Height + 2, rect.X + rect.Width, rect.Y + rect.Height);
 					}
+					nodePen.Dispose();
 				}
 			}
 			catch(Exception ex)

@@ -54,6 +54,7 @@ namespace Simulator.Railway
 				// The text is shifted 2 pixels down, unlike TextBox, which shifts 2 pixels up.
 				p.Y += 2; // Base correction!!!
 				g.DrawString(t, fnt, Config.StationSignPen.Brush, p, format);
+				format.Dispose();
 			}
 			catch
 			{}

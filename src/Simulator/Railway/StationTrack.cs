@@ -193,6 +193,7 @@ namespace Simulator.Railway
 						// 18-pixel grey band.
 						Pen markers = new Pen (Brushes.Gray, 18);
 						g.DrawLine (markers, start.X, start.Y, end.X, end.Y);
+						markers.Dispose();
 					}
 
 					if (this.HasError())
@@ -221,6 +222,7 @@ namespace Simulator.Railway
 
 					g.DrawLine (p, start, end);
 				}
+				p.Dispose();
 				
 				string strTrainno = "";
 				GetTrainObjectInRoute();

@@ -109,6 +109,7 @@ namespace Simulator.Railway
 				// The text is raised 2 pixels to correct its visual centring.
 				p.Y -= 2; // Base correction!!!
 				g.DrawString(t, fnt, b, p, format);
+				format.Dispose();
 			}
 			catch
 			{}

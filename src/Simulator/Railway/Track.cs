@@ -315,6 +315,7 @@ namespace Simulator.Railway
 			if (IsClosed())
 				pen.Color = Color.OrangeRed;
 			DrawOverview(g, offs, pen);
+			pen.Dispose();
 		}
 
 		public override string ToString()

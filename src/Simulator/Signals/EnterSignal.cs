@@ -624,6 +624,8 @@ namespace Simulator.Signals
 					pnt,
 					my_string_format);
 			}
+			my_font.Dispose();
+			my_string_format.Dispose();
 
 			if ( HasError() )
 			{

@@ -53,7 +53,7 @@ namespace Simulator.Trains
             if (tk == null)
                 return;
             
-            Pen p = new Pen(Brushes.Red);
+            Pen p = Pens.Red;
 
             if (!route.Empty)
                 p = Config.SignalGreen;
