@@ -12,7 +12,7 @@ namespace UserInterface
 		protected System.Windows.Forms.Button buttonClose;
 		private System.Windows.Forms.CheckBox chkSound;		
         private System.Windows.Forms.ComboBox cmbResolution;
-		private System.Windows.Forms.Label lblSkRmuppl;
+		private System.Windows.Forms.Label lblResolution;
 		private System.Windows.Forms.CheckBox chkAutomatBorder;
 
 		
@@ -52,7 +52,7 @@ namespace UserInterface
             this.buttonClose = new System.Windows.Forms.Button();
             this.chkSound = new System.Windows.Forms.CheckBox();
             this.cmbResolution = new System.Windows.Forms.ComboBox();
-            this.lblSkRmuppl = new System.Windows.Forms.Label();
+            this.lblResolution = new System.Windows.Forms.Label();
             this.chkAutomatBorder = new System.Windows.Forms.CheckBox();
             this.SuspendLayout();
             // 
@@ -91,13 +91,13 @@ namespace UserInterface
             this.cmbResolution.TabIndex = 3;
             this.cmbResolution.SelectedIndexChanged += new System.EventHandler(this.cmbResolution_SelectedIndexChanged);
             // 
-            // lblSkRmuppl
+            // lblResolution
             // 
-            this.lblSkRmuppl.Location = new System.Drawing.Point(40, 104);
-            this.lblSkRmuppl.Name = "lblSkRmuppl";
-            this.lblSkRmuppl.Size = new System.Drawing.Size(184, 23);
-            this.lblSkRmuppl.TabIndex = 4;
-            this.lblSkRmuppl.Text = "Skärmupplösning (bredd)";
+            this.lblResolution.Location = new System.Drawing.Point(40, 104);
+            this.lblResolution.Name = "lblResolution";
+            this.lblResolution.Size = new System.Drawing.Size(184, 23);
+            this.lblResolution.TabIndex = 4;
+            this.lblResolution.Text = "Skärmupplösning (bredd)";
             // 
             // chkAutomatBorder
             // 
@@ -118,7 +118,7 @@ namespace UserInterface
             this.ClientSize = new System.Drawing.Size(278, 234);
             this.ControlBox = false;
             this.Controls.Add(this.chkAutomatBorder);
-            this.Controls.Add(this.lblSkRmuppl);
+            this.Controls.Add(this.lblResolution);
             this.Controls.Add(this.cmbResolution);
           
             this.Controls.Add(this.chkSound);

@@ -59,7 +59,7 @@ namespace UserInterface
 
         private Simulator.Simulation sim;
         private System.Windows.Forms.Button buttonPrint;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button buttonSave;
         
         public TimetableForm()
         {
@@ -97,7 +97,7 @@ namespace UserInterface
             this.printDialog1 = new System.Windows.Forms.PrintDialog();
             this.printDocument1 = new System.Drawing.Printing.PrintDocument();
             this.buttonPrint = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.buttonSave = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // buttonClose
@@ -145,15 +145,15 @@ namespace UserInterface
             this.buttonPrint.Visible = false;
             this.buttonPrint.Click += new System.EventHandler(this.buttonPrint_Click);
             // 
-            // button1
+            // buttonSave
             // 
-            this.button1.BackColor = System.Drawing.SystemColors.Control;
-            this.button1.Location = new System.Drawing.Point(376, 288);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(96, 40);
-            this.button1.TabIndex = 4;
-            this.button1.Text = "Spara till fil";
-            this.button1.Click += new System.EventHandler(this.button1_Click_2);
+            this.buttonSave.BackColor = System.Drawing.SystemColors.Control;
+            this.buttonSave.Location = new System.Drawing.Point(376, 288);
+            this.buttonSave.Name = "buttonSave";
+            this.buttonSave.Size = new System.Drawing.Size(96, 40);
+            this.buttonSave.TabIndex = 4;
+            this.buttonSave.Text = "Spara till fil";
+            this.buttonSave.Click += new System.EventHandler(this.buttonSave_Click);
             // 
             // TimetableForm
             // 
@@ -161,7 +161,7 @@ namespace UserInterface
             this.AutoScaleBaseSize = new System.Drawing.Size(6, 15);
             this.ClientSize = new System.Drawing.Size(608, 332);
             this.ControlBox = true;
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.buttonSave);
             this.Controls.Add(this.buttonPrint);
             this.Controls.Add(this.textBox1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Sizable;
@@ -178,7 +178,7 @@ namespace UserInterface
             this.Controls.SetChildIndex(this.textBox1, 0);
             this.Controls.SetChildIndex(this.buttonPrint, 0);
             this.Controls.SetChildIndex(this.buttonClose, 0);
-            this.Controls.SetChildIndex(this.button1, 0);
+            this.Controls.SetChildIndex(this.buttonSave, 0);
             this.ResumeLayout(false);
 
         }
@@ -335,7 +335,7 @@ namespace UserInterface
             }
         }
 
-        private void button1_Click_2(object sender, System.EventArgs e)
+        private void buttonSave_Click(object sender, System.EventArgs e)
         {
             StreamWriter writer = null;
             try

@@ -412,7 +412,7 @@ namespace Simulator.Interlocking
 		{
 			recursions++;
 
-			string stationExpress = station.Replace(" (G)", "");
+			string stationNoExpress = station.Replace(" (G)", "");
             
 			if (start == null || start == null) 
 				throw new ArgumentNullException();
@@ -454,7 +454,7 @@ namespace Simulator.Interlocking
 					// enter signal whose alias equals the name also counts as found.
 					if (sp != null)
 						if (sp.StationName.Length > 0)
-							if (sp.StationName == station || sp.StationName == stationExpress)
+							if (sp.StationName == station || sp.StationName == stationNoExpress)
 								ret = true;
 
 					// Look some further

@@ -224,7 +224,7 @@ namespace Simulator.Railway
 				}
 				p.Dispose();
 				
-				string strTrainno = "";
+				string label = "";
 				GetTrainObjectInRoute();
 
 				// Only stop tracks get a label, and a closed track shows "XX" instead of its
@@ -232,7 +232,7 @@ namespace Simulator.Railway
 				if (this.stoptrack)
 				{
 					if (number != "")
-						strTrainno += number.ToString();
+						label += number.ToString();
 	
 					Brush b;
 					if (platform)
@@ -241,10 +241,10 @@ namespace Simulator.Railway
 						b = Brushes.White;
 
 					if (IsClosed())
-						strTrainno = "XX";
+						label = "XX";
 
-					if (strTrainno.Length > 0)
-						DrawText (g, offs, strTrainno, false, strTrainno.Length, b, 0);
+					if (label.Length > 0)
+						DrawText (g, offs, label, false, label.Length, b, 0);
 				}
 			}
 			catch (Exception e)

@@ -217,12 +217,12 @@ namespace Simulator.Railway
 			{
 				if (track is StationTrack)
 				{
-					StationTrack path = (StationTrack)track;
+					StationTrack stationTrack = (StationTrack)track;
 
-					if (String.Compare (path.StationName, station, true) == 0 &&
-						String.Compare (path.Number, number, true) == 0)
+					if (String.Compare (stationTrack.StationName, station, true) == 0 &&
+						String.Compare (stationTrack.Number, number, true) == 0)
 					{
-						ret = path;
+						ret = stationTrack;
 						break;
 					}
 				}
@@ -347,30 +347,30 @@ namespace Simulator.Railway
 					}
 					else if (o is TrackData)
 					{
-						TrackData projData = o as TrackData;
-						Track p = null;
+						TrackData trackData = o as TrackData;
+						Track track = null;
 
-						if (projData.IsLine)
+						if (trackData.IsLine)
 						{
-							SplitTrack(sim, projData, layout);
+							SplitTrack(sim, trackData, layout);
 						}
 						else
 						{
 							// This is a station track
-							p = new StationTrack (projData, layout.GetNode(((TrackData)projData).NodeSouth), layout.GetNode(((TrackData)projData).NodeNorth));
+							track = new StationTrack (trackData, layout.GetNode(((TrackData)trackData).NodeSouth), layout.GetNode(((TrackData)trackData).NodeNorth));
 						}
 
-						if (p != null)
+						if (track != null)
 						{
 							// Pre-existing / duplicated track check
-							if (layout.GetTrack(p.South, p.North) != null)
+							if (layout.GetTrack(track.South, track.North) != null)
 							{
 								MessageBox.Show ("Spår finns redan!");
 								throw new Exception ("Fel");
 							}
 							else
 							{
-								layout.tracks.Add (p);
+								layout.tracks.Add (track);
 							}
 						}
 					}
@@ -379,11 +379,11 @@ namespace Simulator.Railway
 				// A stop track next to a switch is only logged, not rejected.
 				foreach (Track track in layout.Tracks)
 				{
-					StationTrack path = track as StationTrack;
-					if (path != null && path.StopTrack)
+					StationTrack stationTrack = track as StationTrack;
+					if (stationTrack != null && stationTrack.StopTrack)
 					{
-						if (path.South is SwitchNode || path.North is SwitchNode)
-							Log.AddMessage ("Bad stop track: " + path.IdString);
+						if (stationTrack.South is SwitchNode || stationTrack.North is SwitchNode)
+							Log.AddMessage ("Bad stop track: " + stationTrack.IdString);
 					}
 				}
 

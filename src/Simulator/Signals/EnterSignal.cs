@@ -142,7 +142,7 @@ namespace Simulator.Signals
             }
         }
 
-        public Configuration.TrackType UNE
+        public Configuration.TrackType TrackType
         {
             get { return this.trackType; }
             set { trackType = value; }
@@ -415,10 +415,10 @@ namespace Simulator.Signals
             {
                 if (n.Route == null && lt.IsFree())
                 {
-                    string noloSign = this.station.ToUpper();
+                    string stationSign = this.station.ToUpper();
                     // Automatic exit routes are set only at these station signs and only when the
                     // train is overdue.
-                    if (noloSign == "K" || noloSign == "SK" || noloSign == "FV" || noloSign == "ÖR")
+                    if (stationSign == "K" || stationSign == "SK" || stationSign == "FV" || stationSign == "ÖR")
                     {
                         this.TrainToLeave.TrainObject.AddAutoRoute(this,n.MySignal);
                     }

@@ -154,7 +154,7 @@ namespace Simulator.Trains
 
                     IEnumerator iterator= train.Route.GetEnumerator();
                     Track next=null;
-                    TrackNode dirtrack=null;
+                    TrackNode prevNode=null;
                     double retardMax=0;
                     // Distance starts with what is left of the current track in the running
                     // direction.
@@ -164,9 +164,9 @@ namespace Simulator.Trains
                     while(iterator.MoveNext())
                     {
 						
-                        TrackNode dir=(TrackNode)iterator.Current;
-                        if(dirtrack!=null)
-                            next=dirtrack.GetTrackTo(dir);
+                        TrackNode node=(TrackNode)iterator.Current;
+                        if(prevNode!=null)
+                            next=prevNode.GetTrackTo(node);
                         if(next!=null)
                         {
                             dist+=next.Length;
@@ -192,16 +192,16 @@ namespace Simulator.Trains
                                 break;
                             }
                         }
-                        if(dir.MySignal!=null)
+                        if(node.MySignal!=null)
                         {
-                            if(!dir.MySignal.Proceed(this.direction))
+                            if(!node.MySignal.Proceed(this.direction))
                             {								
                                 // A stop signal asks for a drop to zero.
                                 retardMax=-targetSpeed;
                                 break;
                             }
                         }
-                        dirtrack=dir;
+                        prevNode=node;
                     }
                     // The margin is 11 length units per unit of speed to lose, plus 50. Going from
                     // 80 down to 30 gives 550, so braking starts at 600 or closer.
@@ -249,7 +249,7 @@ namespace Simulator.Trains
                 if (currentAcceleration == Acceleration.Neutral)
                     return;
 
-                double target = train.Speed;				
+                double currentSpeed = train.Speed;				
                 double totalDeltaV = 0;
                 if (currentAcceleration == Acceleration.Brake)
                 {
@@ -262,26 +262,26 @@ namespace Simulator.Trains
                     totalDeltaV = deltaT.TotalSeconds * train.Consist.GetAcceleration(speed) * 3.6; 
                 }
 
-                double tbarget = target + totalDeltaV;
+                double newSpeed = currentSpeed + totalDeltaV;
 
                 // last safeguard, probably never executed
                 // under normal circumstances.
                 double maxSpeed = GetCurrentMaxSpeed(CurrentTrack);
-                if ( tbarget > maxSpeed )
-                    tbarget = maxSpeed;
+                if ( newSpeed > maxSpeed )
+                    newSpeed = maxSpeed;
 	            
                 // Error modes cap the speed: ATC error at 80, engine error at 60% of the current
                 // limit.
-                if (this.train.MyError == TrainError.AtcError &&  tbarget > 80.0)
-                            tbarget = 80.0;
-                else if (this.train.MyError == TrainError.EngineError && tbarget > maxSpeed*0.6)
-                        tbarget = maxSpeed*0.6;
+                if (this.train.MyError == TrainError.AtcError &&  newSpeed > 80.0)
+                            newSpeed = 80.0;
+                else if (this.train.MyError == TrainError.EngineError && newSpeed > maxSpeed*0.6)
+                        newSpeed = maxSpeed*0.6;
 
-                if (tbarget < 0) 
-                    tbarget = 0.0;
+                if (newSpeed < 0) 
+                    newSpeed = 0.0;
 
                                        
-                this.Speed = tbarget;
+                this.Speed = newSpeed;
             }
             catch(Exception err)
             {

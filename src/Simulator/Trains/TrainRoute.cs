@@ -53,22 +53,22 @@ namespace Simulator.Trains
                     Log.AddMessage("Route is cancelling");
                     return;
                 }
-                ArrayList nodes2 = new ArrayList();            
-                bool flag = true;
-                foreach (Node tmp in nodes)
+                ArrayList newNodes = new ArrayList();            
+                bool startNodeIsNew = true;
+                foreach (Node node in nodes)
                 {
-                    if (nodeList.Contains(tmp))
+                    if (nodeList.Contains(node))
                     {
-                        if (tmp != start.Node)
+                        if (node != start.Node)
                             throw new Exception("Node inside route");
-                        flag = false;
+                        startNodeIsNew = false;
                     }
-                    if (tmp != null)
-                        nodes2.Add(tmp);
+                    if (node != null)
+                        newNodes.Add(node);
                     else
                         Log.AddMessage("node null");
                 }
-                if (nodes2.Count <= 0)
+                if (newNodes.Count <= 0)
                     return;
                 // The first section's start signal is the start of the whole route.
                 if (nodeList.Count == 0)
@@ -76,13 +76,13 @@ namespace Simulator.Trains
                 this.dest = dest;
                 // Switches are set and locked over the full section, including the shared first
                 // node, before the nodes are stored.
-                this.lockObjects(nodes2);
-                if (!flag)
-                    nodes2.RemoveAt(0);
-                foreach (Node tmp in nodes2)
+                this.lockObjects(newNodes);
+                if (!startNodeIsNew)
+                    newNodes.RemoveAt(0);
+                foreach (Node node in newNodes)
                 {
-                    if (tmp != null)
-                        nodeList.Add(tmp);
+                    if (node != null)
+                        nodeList.Add(node);
                 }
             }
             catch (Exception err)

@@ -162,20 +162,20 @@ namespace Simulator.Trains
         {
             get 
 			{
-				ArrayList stations = new ArrayList();
+				ArrayList rows = new ArrayList();
 				try
 				{
 					foreach( TimetableRow row in timetable )
-						stations.Add( row );
+						rows.Add( row );
 					// The copy is sorted using TimetableRow's own ordering, so the caller gets a
 					// new list and the stored row order is left unchanged.
-					stations.Sort();
+					rows.Sort();
 				}
 				catch (Exception exc)
 				{
 					Log.AddMessage( exc );
 				}
-				return stations;	
+				return rows;	
 			}
         }
 
@@ -183,18 +183,18 @@ namespace Simulator.Trains
 		{
 			get 
 			{
-				ArrayList stations = new ArrayList();
+				ArrayList rows = new ArrayList();
 				try
 				{
 					foreach( TimetableRow row in timetable )
-						stations.Add( row );
-					stations.Sort();
+						rows.Add( row );
+					rows.Sort();
 				}
 				catch (Exception exc)
 				{
 					Log.AddMessage( exc );
 				}
-				return stations;	
+				return rows;	
 			}
 		}
 
