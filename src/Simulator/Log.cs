@@ -130,7 +130,6 @@ namespace Simulator
                 //find out caller and calling method
                 StackFrame f = new StackFrame(2,true);
                 StackFrame f2 = new StackFrame(3,true);
-                StackTrace st = new StackTrace();
 
                 MethodBase m1 = f.GetMethod();
                 MethodBase m2 = f2.GetMethod();

@@ -494,8 +494,6 @@ namespace Simulator
 				string place = t.StartStation;
 				string track = t.Timetable.StartTrack.Trim();
 				Track tr = null;
-				// Seeded from the current millisecond.
-				Random rnd = new Random(DateTime.Now.Millisecond);
 
 					if (track.Trim() != "")
 					{
@@ -683,15 +681,15 @@ namespace Simulator
 					// 1-based), clamped to 0..MaxDelay. Passenger trains get a third of that,
 					// capped at 60. For example, 90 becomes 30, and 240 becomes 80, which is
 					// capped to 60.
-					int delay = (int)Math.Max(0, (int)Statistics.GaussianRand(Config.MeanDelay[level-1], Config.SigmaDelay[level-1]));
-					delay = (int)Math.Min(Config.MaxDelay[level-1], delay);
+					int delay = Math.Max(0, (int)Statistics.GaussianRand(Config.MeanDelay[level-1], Config.SigmaDelay[level-1]));
+					delay = Math.Min(Config.MaxDelay[level-1], delay);
 
 					if (tt.PassengerTrain)
 						delay /= 3;
 
 					// Passenger trains can't be delayed more than 1 hour
 					if (tt.PassengerTrain)
-						delay = (int)Math.Min(60, delay);
+						delay = Math.Min(60, delay);
 
 					tt.DelayIn = new TimeSpan((long)delay * TimeSpan.TicksPerMinute);
 					Train train = new Train(this, cl);

@@ -156,7 +156,7 @@ namespace UserInterface
             chkAutomatBorder.Checked = Simulator.Configuration.Config.AutomatBorder;
 
 			// ShowDialog blocks until the form hides itself; the result is not used.
-			int ff=(int)ShowDialog();
+			ShowDialog();
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace Simulator.Events
 		{
 			try
 			{
-				ArrayList bridges = (ArrayList)sim.Layout.GetBridges(bridgeId);
+				ArrayList bridges = sim.Layout.GetBridges(bridgeId);
 				bool openBridge = true;
 
 				if (sim.Time<lastOpen.AddMinutes(50))
@@ -71,7 +71,7 @@ namespace Simulator.Events
 		{
 			try
 			{
-				ArrayList bridges = (ArrayList)sim.Layout.GetBridges(bridgeId);
+				ArrayList bridges = sim.Layout.GetBridges(bridgeId);
 
 				// Closes without checks, so finishing always succeeds unless the layout lookup
 				// throws.

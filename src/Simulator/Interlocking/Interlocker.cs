@@ -103,10 +103,6 @@ namespace Simulator.Interlocking
 
 			try
 			{
-				bool electric = train.Consist.IsElectric;
-
-				// Find the maximum id of all nodes
-				int maxId = 0;
 				TrackNode start = startSi.Node;
 				TrackNode dest = destSi.Node;
 				TrackNode cur = null;
@@ -125,8 +121,6 @@ namespace Simulator.Interlocking
 				foreach (TrackNode n in layout.Nodes)
 				{
 					q.Add(n);
-					if (n.Id > maxId)
-						maxId = n.Id;
 				}
 
 				// Set start node route weight to 0
@@ -179,9 +173,6 @@ namespace Simulator.Interlocking
 						// Test for points
 						if (cur is SwitchNode)
 						{
-							if (cur.DijkstraPath != null)
-								cur.GetTrackTo (cur.DijkstraPath);
-
 							// Route is not possible due to external conditions
 							if (!(cur as SwitchNode).AllowedPath(cur.DijkstraPath, u))
 								ok = false;
@@ -314,9 +305,6 @@ namespace Simulator.Interlocking
 
 						// Follow the route back from the destination
 						TrackNode curNode = dest;
-						
-						double totalLength = 0;
-						double totalTime = 0;
 
 						TrackNode prev;
 				
@@ -330,13 +318,6 @@ namespace Simulator.Interlocking
 							if (curNode == prev)
 								throw new Exception ("cur och next är lika");
                     
-
-							if (prev != null)
-							{
-								Track trk = curNode.GetTrackTo (prev) as Track;
-								totalLength += trk.Length/1000;
-								totalTime += trk.Length/(1000 * trk.Sth);
-							}
                     
                     
 							// Add node to route
@@ -346,9 +327,6 @@ namespace Simulator.Interlocking
 						}	
 				
 						result.Reverse();
-                        
-						// Average speed along the route
-						double tempRun = totalLength/totalTime;
 					}
 				}
 			}
@@ -414,7 +392,7 @@ namespace Simulator.Interlocking
 
 			string stationNoExpress = station.Replace(" (G)", "");
             
-			if (start == null || start == null) 
+			if (start == null) 
 				throw new ArgumentNullException();
 
 			if (station == "")
@@ -460,8 +438,7 @@ namespace Simulator.Interlocking
 					// Look some further
 					if (!ret)
 					{
-						bool _searchNorth = searchNorth;
-						ret = findStation (node, station, _searchNorth);
+						ret = findStation (node, station, searchNorth);
 					}
 				}
 

@@ -51,11 +51,9 @@ namespace Simulator.Railway
 			try
 			{
 				Pen pen = new Pen(Config.TrackColorLine, 3);
-				pen.Color = Color.Yellow;
 				// A track that is only narrow gauge is drawn 1 pixel wide.
 				if (NarrowWidth && !NormalWidth)
 					pen.Width = 1;
-				pen.Color = Config.TrackColorLine;
 				if (South != null && North != null)
 				{
 					Point p1 = South.GetScreenPoint(offs);

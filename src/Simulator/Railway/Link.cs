@@ -231,9 +231,7 @@ namespace Simulator.Railway
             Vector2d b2 = new Vector2d(south.GridPos, north.GridPos);
 			
 			// Get ortoongal projection on track line
-			Vector2d proj = Vector2d.OrtogonalProjection(
-				new Vector2d(south.GridPos, p0), 
-				new Vector2d(south.GridPos, north.GridPos));
+			Vector2d proj = Vector2d.OrtogonalProjection(a, b2);
 			if ((a-proj).Abs < 2 && proj.Abs<=b2.Abs && proj.Normalized==b2.Normalized)
 				b = true;
 			return b;

@@ -38,9 +38,6 @@ namespace Simulator.Railway
         /// </summary>
         static Node()
         {
-            if (myFont != null)
-                return;
-
             myFont = FontManager.CreateFont(11, FontStyle.Bold);
         }
             
@@ -134,9 +131,7 @@ namespace Simulator.Railway
 
         public virtual Point GetScreenPointOverview(Point offs)
         {
-            Point p = gridPoint.GetScreenPosition(offs, GridSizeOverview);
-            p.Y += 0;
-            return p;
+            return gridPoint.GetScreenPosition(offs, GridSizeOverview);
         }
 
         public Point GridPos

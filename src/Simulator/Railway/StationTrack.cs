@@ -225,7 +225,6 @@ namespace Simulator.Railway
 				p.Dispose();
 				
 				string label = "";
-				GetTrainObjectInRoute();
 
 				// Only stop tracks get a label, and a closed track shows "XX" instead of its
 				// number.

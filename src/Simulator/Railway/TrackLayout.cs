@@ -357,7 +357,7 @@ namespace Simulator.Railway
 						else
 						{
 							// This is a station track
-							track = new StationTrack (trackData, layout.GetNode(((TrackData)trackData).NodeSouth), layout.GetNode(((TrackData)trackData).NodeNorth));
+							track = new StationTrack (trackData, layout.GetNode(trackData.NodeSouth), layout.GetNode(trackData.NodeNorth));
 						}
 
 						if (track != null)

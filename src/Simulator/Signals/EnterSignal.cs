@@ -642,10 +642,10 @@ namespace Simulator.Signals
 
             Point pnt = this.Node.GetScreenPointOverview(offs);
 
-            double dia = 3;
+            int dia = 3;
             // The +1 keeps the overview circle an odd number of pixels wide, 7 for a radius of 3,
             // so it is centred on the point.
-            Rectangle rect = new Rectangle(pnt.X - (int)dia, pnt.Y - (int)dia, (int)(dia * 2)+1, (int)(dia * 2)+1);
+            Rectangle rect = new Rectangle(pnt.X - dia, pnt.Y - dia, dia * 2 + 1, dia * 2 + 1);
             g.FillEllipse(p.Brush, rect);
             g.DrawEllipse(Pens.Black, rect);
         }

@@ -175,11 +175,8 @@ namespace Simulator.Trains
         /// </summary>
         static Train()
         {
-            myFont = null;
             stringFormat = new StringFormat();
-
-            if (myFont == null)
-                myFont = Fonts.FontManager.CreateFont(Config.TrainFontSize, FontStyle.Bold);
+            myFont = Fonts.FontManager.CreateFont(Config.TrainFontSize, FontStyle.Bold);
 
             stringFormat.Alignment = StringAlignment.Center;
             stringFormat.LineAlignment = StringAlignment.Center;
@@ -293,8 +290,7 @@ namespace Simulator.Trains
         {
             try
             {
-                bool ret = AddManualRoute(dest.MySignal);
-                return ret;
+                return AddManualRoute(dest.MySignal);
             }
             catch (Exception e)
             {
@@ -586,8 +582,7 @@ namespace Simulator.Trains
                 // fraction dropped.
                 if (timetab.DelayIn.TotalMinutes > 5)
                 {
-					string delstr = "    (försening från start=" + ((int)timetab.DelayIn.TotalMinutes) + " min.)";		
-					s += delstr;
+					s += "    (försening från start=" + ((int)timetab.DelayIn.TotalMinutes) + " min.)";
                 }
                 #endregion
 
@@ -825,10 +820,9 @@ namespace Simulator.Trains
                         // For example, 7 minutes late gives -4.
                         if ((int)diffOut.TotalMinutes >= 1)
                         {
-                            int paxBonus = 0;
                             aktsound = Simulator.Configuration.Config.SoundErrorMsg;
                             int pOff = Math.Min(10, (((int)diffOut.TotalMinutes) + 1) / 2);
-                            addScore = paxBonus - pOff;
+                            addScore = -pOff;
                         }
                     }
                     else
@@ -1184,7 +1178,7 @@ namespace Simulator.Trains
                 if (reason != "")
                     msg += Environment.NewLine + reason;
 
-                DialogResult res = MessageBox.Show(msg, "Felaktig tågväg",
+                MessageBox.Show(msg, "Felaktig tågväg",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             catch (Exception e)
@@ -1224,15 +1218,13 @@ namespace Simulator.Trains
                 // south. Entering at the south end puts it at 0 heading north.
                 if (si.Node == t.North)
                 {
-                    double initPosition = t.Length;
-                    SetTrack(t, initPosition);
+                    SetTrack(t, t.Length);
                     Log.AddMessage("Exit south: starting " + TypeAndNumberStr);
                     Start(TrainDirection.South);
                 }
                 else if (si.Node == t.South)
                 {
-                    double initPosition = 0;
-                    SetTrack(t, initPosition);
+                    SetTrack(t, 0);
                     Log.AddMessage("Exit north: starting " + TypeAndNumberStr);
                     Start(TrainDirection.North);
                 }
