@@ -80,9 +80,7 @@ namespace Simulator.Interlocking
 			return l;
 		}
 
-		#region Path ShortestPath (TrackLayout layout, ISignal destSi, ISignal destSi)
-
-		//       The deep part of Dijkstra's shortest trainpath across nodes, adjacents and lines to route a helping of signals!
+		#region Path ShortestTrainPath (TrackLayout layout, ISignal startSi, ISignal destSi, Train train)
 
 		/// <summary>
 		/// Find the shortest path between two signals.

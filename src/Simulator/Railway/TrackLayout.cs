@@ -176,7 +176,7 @@ namespace Simulator.Railway
 
 
 		/// <summary>
-		/// Calculates the maximum X-坐标 for the graphical representation
+		/// Calculates the maximum X coordinate for the graphical representation
 		/// </summary>
 		private int CalculateXMax()
 		{
@@ -189,7 +189,7 @@ namespace Simulator.Railway
 
 		
 		/// <summary>
-		/// Calculates the maximum Y-坐标 for the graphical representation
+		/// Calculates the maximum Y coordinate for the graphical representation
 		/// </summary>
 		private int CalculateYMax()
 		{

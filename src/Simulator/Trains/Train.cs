@@ -810,7 +810,7 @@ namespace Simulator.Trains
                             statusMsg = "försenades " + (int)diffIn.TotalMinutes + " min";
                             addScore = 2;
                         }
-                        else // früh <0
+                        else // early, diffIn < 0
                         {
                             statusMsg = "ankom " + (int)(-diffIn.TotalMinutes) + " min tidigt";
                             addScore = 4;
@@ -838,7 +838,7 @@ namespace Simulator.Trains
                         text += "(" + statusMsg + ")";
                     sim.AddGuiMessage(new MessageHandler.Message(text + " (" + gp + ")", aktsound));
 
-                    // Còntinues as Timetable.NextTimetable
+                    // Continues as Timetable.NextTimetable
                     if (Timetable.NextTimetable != null)
                     {
                         Log.AddMessage("Change timetable: " + Timetable.Number + " becomes" + Timetable.NextTimetable.Number);
