@@ -315,9 +315,7 @@ namespace Simulator.Interlocking
 							// This should not happen
 							if (curNode == prev)
 								throw new Exception ("cur och next är lika");
-                    
-                    
-                    
+
 							// Add node to route
 							result.Add (curNode);
 
